@@ -1,0 +1,41 @@
+// Stand-in for UnityEngine.Events (engine not available here): listener lists invoked in the order added.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events;
+
+public delegate void UnityAction();
+public delegate void UnityAction<T0>(T0 arg0);
+public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+// Listeners added at run time are not copied by Instantiate: a copy starts with none.
+public abstract class UnityEventBase { }
+
+public class UnityEvent : UnityEventBase
+{
+    readonly List<UnityAction> listeners = new();
+
+    public void AddListener(UnityAction call) => listeners.Add(call);
+    public void RemoveListener(UnityAction call) => listeners.Remove(call);
+    public void RemoveAllListeners() => listeners.Clear();
+
+    public void Invoke()
+    {
+        foreach (UnityAction a in listeners.ToArray())
+            a();
+    }
+}
+
+public class UnityEvent<T0> : UnityEventBase
+{
+    readonly List<UnityAction<T0>> listeners = new();
+
+    public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+    public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
+    public void RemoveAllListeners() => listeners.Clear();
+
+    public void Invoke(T0 arg0)
+    {
+        foreach (UnityAction<T0> a in listeners.ToArray())
+            a(arg0);
+    }
+}
