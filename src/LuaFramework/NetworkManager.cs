@@ -237,7 +237,7 @@ namespace LuaFramework {
 
         /**支付测试*/
         public IEnumerator Test2() {
-            string url = "http://203.0.113.10/pay.php";
+            string url = AppConst.PayUrl;
 
             string strPayload = "RECEIPT_PLACEHOLDER";
              

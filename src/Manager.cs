@@ -1,0 +1,5 @@
+/// <summary>
+/// Base class of every manager that AppFacade adds to the GameManager object.
+/// </summary>
+public class Manager : Base {
+}
