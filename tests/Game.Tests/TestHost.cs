@@ -2,6 +2,7 @@
 // with the framework started the way Main starts it.
 using System;
 using System.IO;
+using System.Reflection;
 using LuaFramework;
 using UnityEngine;
 
@@ -18,6 +19,8 @@ public static class TestHost
         GooglePlayGames.PlayGamesPlatform.Reset();
         AIHelp.AIHelpSupport.Reset();
         Main.strDebug = string.Empty;
+        // A new process: the game has not started yet (GameManager.GAME_RUN).
+        typeof(GameManager).GetField("initialize", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
         Application.dataPath = Dir + "/data";
         Application.persistentDataPath = Dir + "/persistent";
