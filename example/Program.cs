@@ -23,14 +23,10 @@ Text txtLoading = BootScene.Build();
 UpProgress progress = GameObject.Find("UIRoot/CanvasTop/UpdateRes").GetComponent<UpProgress>();
 GameObject.Find("GameManager").AddComponent<Main>();     // the framework's start
 
-// Frames until the game runs, printing each new loading text.
-string shown = null;
+// Each loading text as it is set; frames until the game runs.
+txtLoading.RegisterDirtyVerticesCallback(() => Console.WriteLine("[loading] " + txtLoading.text));
 for (int frame = 0; frame < 20000 && !GameManager.GAME_RUN; frame++) {
     EngineHost.Frame();
-    if (txtLoading.text != shown) {
-        shown = txtLoading.text;
-        if (shown.Length > 0) Console.WriteLine("[loading] " + shown);
-    }
     Thread.Sleep(1);   // give the HTTP and unpack threads time
 }
 Console.WriteLine("[example] files downloaded (done/total): " + (progress.ProgressText ?? "none"));

@@ -12,6 +12,11 @@ public abstract class Graphic : UIBehaviour
     public Material material { get; set; }
     public bool raycastTarget { get; set; } = true;
     public RectTransform rectTransform => transform as RectTransform;
+
+    // Called when what the graphic shows changes (a new text).
+    UnityAction m_OnDirtyVertices;
+    public void RegisterDirtyVerticesCallback(UnityAction action) => m_OnDirtyVertices += action;
+    protected void SetVerticesDirty() => m_OnDirtyVertices?.Invoke();
 }
 
 public class Image : Graphic { }
@@ -24,7 +29,12 @@ public class Text : Graphic
     public string text
     {
         get => m_Text;
-        set => m_Text = value ?? "";
+        set
+        {
+            if (m_Text == (value ?? "")) return;
+            m_Text = value ?? "";
+            SetVerticesDirty();
+        }
     }
 
     public int fontSize { get; set; } = 14;
