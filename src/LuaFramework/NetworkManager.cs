@@ -10,7 +10,7 @@ namespace LuaFramework {
         SocketClient socket; 
         private static readonly object m_lockObject = new object();
         /// <summary>
-        /// Static queue that receives server messages through AddEvent. AddEvent takes
+        /// Static queue that receives server messages through AddEvent. AddEvent and Update take
         /// m_lockObject, so callers on other threads can add to it.
         /// </summary>
         static Queue<KeyValuePair<int, ByteBuffer>> mEvents = new Queue<KeyValuePair<int, ByteBuffer>>();
@@ -77,7 +77,8 @@ namespace LuaFramework {
         void Update() {
             if (mEvents.Count > 0) {
                 while (mEvents.Count > 0) {
-                    KeyValuePair<int, ByteBuffer> _event = mEvents.Dequeue();
+                    KeyValuePair<int, ByteBuffer> _event;
+                    lock (m_lockObject) _event = mEvents.Dequeue();
                    facade.SendMessageCommand("DispatchMessage", _event);            
                 }
             }

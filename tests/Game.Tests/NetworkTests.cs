@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using GameServerStandIn;
 using LuaFramework;
 using UnityEngine;
@@ -54,6 +55,13 @@ public class NetworkTests
         EngineHost.Frame();
         Assert.EndsWith(",102", ids());
         Assert.Contains("refused", Encoding.UTF8.GetString(buf(Protocal.Exception).ReadRemaining()));
+
+        // Messages added on another thread while Update drains the queue all arrive, once, in order.
+        TestHost.Lua("next, bad = 1, 0 Network = { OnSocket = function(id) if id ~= next then bad = bad + 1 end next = id + 1 end }");
+        Thread socketThread = new Thread(() => { for (int i = 1; i <= 200000; i++) NetworkManager.AddEvent(i, null); });
+        socketThread.Start();
+        Assert.True(EngineHost.RunUntil(() => !socketThread.IsAlive && Convert.ToInt64(TestHost.Lua("return next")[0]) > 200000, 20000));
+        Assert.Equal(0L, TestHost.Lua("return bad")[0]);
     }
 
     [Fact]
