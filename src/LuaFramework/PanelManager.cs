@@ -52,7 +52,7 @@ namespace LuaFramework {
 
         /// <summary>
         /// Pending CreatePanel requests. The head entry is the one being loaded; later entries wait
-        /// until the running load's callback picks them up.
+        /// until the running load ends and NextPanel starts them.
         /// </summary>
         Queue<PanelSSL> waitlist = new Queue<PanelSSL>();
 
@@ -69,19 +69,21 @@ namespace LuaFramework {
         /// 创建面板(没有调用push)
         /// </summary>
         public void CreatePanelNoPush(string strAbName, string strAssetName, LuaInterface.LuaFunction func,string scenename) {
-            // Loads a request that has already been taken off waitlist, so it does not enqueue.
-            // When it finishes it starts the next queued request, which keeps loads one at a time.
+            // Loads the request at the head of waitlist, so it does not enqueue. When it ends it
+            // starts the next queued request, which keeps loads one at a time.
             string strABName                = strAbName.ToLower() + ".unity3d";
             string assetName                = strAssetName;
-            if (Parent.Find(assetName) != null)
+            if (Parent.Find(assetName + scenename) != null) {
+                NextPanel();
                 return;
+            }
 
             ResManager.LoadPrefab(strABName, assetName, delegate(UnityEngine.Object[] objs) {
                 // Only the first loaded object is used. Nothing is created if it is missing or is
                 // not a GameObject.
-                if (objs.Length == 0) return;
+                if (objs.Length == 0) { NextPanel(); return; }
                 GameObject prefab           = objs[0] as GameObject;
-                if (prefab == null)         return;
+                if (prefab == null)         { NextPanel(); return; }
 
                 GameObject go               = GameObject.Instantiate(prefab) as GameObject;
                 go.name                     = assetName + scenename;
@@ -107,11 +109,7 @@ namespace LuaFramework {
                 lb.abname = strAbName;
                 if (func != null)
                     func.Call<GameObject>(go);
-                if (waitlist.Count != 0) //创建下一个面板
-                {
-                    PanelSSL w = waitlist.Dequeue();
-                    this.CreatePanelNoPush(w.abName, w.assetName, w.fun, w.objname);
-                }
+                NextPanel();
 
             });
         }
@@ -130,13 +128,15 @@ namespace LuaFramework {
 
             string strABName                = strAbName.ToLower() + ".unity3d";
             string assetName                = strAssetName;
-            if (Parent.Find(assetName) != null)
+            if (Parent.Find(assetName + sceneName) != null) {
+                NextPanel();
                 return;
+            }
 
             ResManager.LoadPrefab(strABName, assetName, delegate(UnityEngine.Object[] objs) {
-                if (objs.Length == 0) return;
+                if (objs.Length == 0) { NextPanel(); return; }
                 GameObject prefab           = objs[0] as GameObject;
-                if (prefab == null)         return;
+                if (prefab == null)         { NextPanel(); return; }
 
                 GameObject go               = GameObject.Instantiate(prefab) as GameObject;
                 go.name                     = assetName + sceneName;
@@ -158,15 +158,21 @@ namespace LuaFramework {
                     func.Call<GameObject>(go);
 
                 //创建完当前面板删除，并检测队列中下一个
-                waitlist.Dequeue();
-                // The finished request has just been removed. The next one is taken off the queue
-                // and loaded through CreatePanelNoPush.
-                if (waitlist.Count != 0) //创建下一个面板
-                {
-                    PanelSSL w = waitlist.Dequeue();
-                    this.CreatePanelNoPush(w.abName, w.assetName, w.fun, w.objname);
-                }
+                NextPanel();
             });
+        }
+
+        /// <summary>
+        /// Takes the ended request off waitlist and loads the next one through CreatePanelNoPush;
+        /// that one stays at the head until it ends, so a new CreatePanel waits behind it.
+        /// </summary>
+        void NextPanel() {
+            waitlist.Dequeue();
+            if (waitlist.Count != 0) //创建下一个面板
+            {
+                PanelSSL w = waitlist.Peek();
+                this.CreatePanelNoPush(w.abName, w.assetName, w.fun, w.objname);
+            }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using LuaFramework;
@@ -21,9 +22,14 @@ public class PanelSoundTests
         LuaFunction f = Recorder();
         panels.CreatePanel("Login", "LoginPanel", f, "_a");
         panels.CreatePanel("Login", "NoticeBox", f, "_b");
-        panels.CreatePanel("Login", "LoginPanel", f, "_c");
-        Assert.True(EngineHost.RunUntil(() => (long)TestHost.Lua("return #made")[0] == 3, 20));
+        Func<long> count = () => (long)TestHost.Lua("return #made")[0];
         Transform canvas = GameObject.Find("UIRoot/Canvas").transform;
+        Assert.True(EngineHost.RunUntil(() => count() == 1, 20));
+        // _b is loading as the follow-up: _c waits behind it.
+        panels.CreatePanel("Login", "LoginPanel", f, "_c");
+        Assert.True(EngineHost.RunUntil(() => count() == 3, 20));
+        EngineHost.Frames(5);
+        Assert.Equal(3, canvas.childCount);
         object[] made = TestHost.Lua("return made[1], made[2], made[3]");
         string[] names = { "LoginPanel_a", "NoticeBox_b", "LoginPanel_c" };
         for (int i = 0; i < 3; i++)
@@ -34,10 +40,18 @@ public class PanelSoundTests
             Assert.Equal("Login", go.GetComponent<LuaBehaviour>().abname);
         }
         Assert.Equal(3, TestHost.Manager<ResourceManager>().GetLoadedAssetBundle("login.unity3d").m_ReferencedCount);
+        // A missing asset or a panel already there ends its turn, first or follow-up: the next request loads.
         panels.CreatePanel("Login", "Missing", f, "");
+        panels.CreatePanel("Login", "LoginPanel", f, "_a");
+        panels.CreatePanel("Login", "Missing", f, "");
+        panels.CreatePanel("Login", "NoticeBox", f, "_d");
+        Assert.True(EngineHost.RunUntil(() => count() == 4, 20));
+        panels.CreatePanel("Login", "NoticeBox", f, "_d");
+        panels.CreatePanel("Login", "LoginPanel", f, "_e");
+        Assert.True(EngineHost.RunUntil(() => count() == 5, 20));
         EngineHost.Frames(5);
-        Assert.Equal(3, canvas.childCount);
-        Assert.Equal(3L, TestHost.Lua("return #made")[0]);
+        Assert.Equal(new[] { "LoginPanel_a", "NoticeBox_b", "LoginPanel_c", "NoticeBox_d", "LoginPanel_e" },
+            Enumerable.Range(0, canvas.childCount).Select(i => canvas.GetChild(i).name));
     }
 
     [Fact]
