@@ -556,6 +556,7 @@ namespace LuaFramework
                 {
                     UpDataFiles.Add(fileUrl);
                     LocalDataFiles.Add(localfile);
+                    listDelLocalKey.Add(keyValue[0].Trim());
 
                     //files.txt--更新记录
                     listUpdate.Add(files[i]);

@@ -152,8 +152,9 @@ public class BootTests
         }
         string[] lines = remote.Select(f => f.Name + "|" + Md5(f.Text)).ToArray();
         File.WriteAllText(res + "files.txt", "ver:1.8.2\n" + string.Join("\n", lines));
-        // Local: a.txt changed, b.txt listed with the server's md5 (so kept as it is), c.txt and d.txt missing.
-        File.WriteAllText(Util.DataPath + "files.txt", "ver:1.8.0\na.txt|" + Md5("A1") + "\n" + lines[1] + "\n" + lines[3] + "\n");
+        // Local: a.txt changed, b.txt listed with the server's md5 (so kept as it is), c.txt listed but
+        // missing (so listed once after its download), d.txt missing.
+        File.WriteAllText(Util.DataPath + "files.txt", "ver:1.8.0\na.txt|" + Md5("A1") + "\n" + lines[1] + "\n" + lines[2] + "\n" + lines[3] + "\n");
         File.WriteAllText(Util.DataPath + "a.txt", "A1");
         File.WriteAllText(Util.DataPath + "b.txt", "LOCAL");
         File.WriteAllText(Util.DataPath + "lua/Main.lua", main);
