@@ -536,7 +536,7 @@ namespace LuaFramework
                 {
                     string remoteMd5 = keyValue[1].Trim();
                     string keyStr = keyValue[0].Trim();
-                    string localMd5 = LocalMd5[keyStr];
+                    string localMd5 = LocalMd5.ContainsKey(keyStr) ? LocalMd5[keyStr] : null;
                     canUpdate = !remoteMd5.Equals(localMd5);
                     if (canUpdate)  //重新覆盖list.txt，md5值
                     {
