@@ -113,14 +113,14 @@ namespace LuaFramework
             Transform trCurPt = trMiddleGroup.Find(this.iCurChapterId.ToString());
             float fInitDistance = this.transSr.position.x - trCurPt.position.x;
 
-            // Coroutines started by name are stopped by name here; the InitCenter started below is
-            // passed as an IEnumerator and so is not stopped by this string.
+            // Coroutines are started and stopped by name, so a drag or a new centering stops the
+            // InitCenter started below.
             StopCoroutine("FollowOnEndDrag");
             StopCoroutine("DoCenter");
             StopCoroutine("InitCenter");
 
             this.sr.velocity = Vector2.zero;
-            StartCoroutine(this.InitCenter(fInitDistance));
+            StartCoroutine("InitCenter", fInitDistance);
         }
 
         public void InitPveRes(int iTotalChapterCnt)
@@ -169,7 +169,7 @@ namespace LuaFramework
             StopCoroutine("InitCenter");
 
             this.sr.velocity = Vector2.zero;
-            StartCoroutine(this.InitCenter(fInitDistance));
+            StartCoroutine("InitCenter", fInitDistance);
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace LuaFramework
             StopCoroutine("InitCenter");
 
             this.sr.velocity = Vector2.zero;
-            StartCoroutine(this.InitCenter(fInitDistance));
+            StartCoroutine("InitCenter", fInitDistance);
         }
 
         /// <summary>

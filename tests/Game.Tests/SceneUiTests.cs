@@ -280,6 +280,15 @@ public class SceneUiTests
         e.OnClickLastNextChapter(true);
         Assert.True(EngineHost.RunUntil(() => got() == 5));
         Assert.Equal(1, Int("Earth.got[5]"));
+
+        // A drag stops the centering that a click started.
+        e.OnClickLastNextChapter(true);
+        EngineHost.Frame();
+        float x = sr.content.anchoredPosition.x;
+        e.OnBeginDrag();
+        EngineHost.Frames(60);
+        Assert.Equal(x, sr.content.anchoredPosition.x);
+        Assert.Equal(5, got());
     }
 
     static float Field(object o, string name) =>
