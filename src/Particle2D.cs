@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Xml;
 using System.Collections.Generic;
@@ -119,7 +120,8 @@ public class Particle2D : MonoBehaviour {
 
     /// <summary>
     /// Each call creates a new child node and rereads the plist. Any missing required key throws
-    /// KeyNotFoundException, and numbers are parsed with the current culture's format.
+    /// KeyNotFoundException. Numbers are read in the plist's format (a dot before decimals) under
+    /// any culture.
     /// </summary>
     public void Play()
     {
@@ -155,55 +157,55 @@ public class Particle2D : MonoBehaviour {
             valueDic[kvkey.InnerText] = kvvalue.InnerText;
         }
 
-        int numparticle = Convert.ToInt32(valueDic["maxParticles"]);
+        int numparticle = Convert.ToInt32(valueDic["maxParticles"], CultureInfo.InvariantCulture);
         initWithTotalParticles(numparticle);
 
-        _angle = Convert.ToSingle(valueDic["angle"]);
-        _angleVar = Convert.ToSingle(valueDic["angleVariance"]);
-        _duration = Convert.ToSingle(valueDic["duration"]);
-        _blendFuncSrc = Convert.ToInt32(valueDic["blendFuncSource"]);
-        _blendFuncDst = Convert.ToInt32(valueDic["blendFuncDestination"]);
-        _startColor.r = Convert.ToSingle(valueDic["startColorRed"]);
-        _startColor.g = Convert.ToSingle(valueDic["startColorGreen"]);
-        _startColor.b = Convert.ToSingle(valueDic["startColorBlue"]);
-        _startColor.a = Convert.ToSingle(valueDic["startColorAlpha"]);
-        _startColorVar.r = Convert.ToSingle(valueDic["startColorVarianceRed"]);
-        _startColorVar.g = Convert.ToSingle(valueDic["startColorVarianceGreen"]);
-        _startColorVar.b = Convert.ToSingle(valueDic["startColorVarianceBlue"]);
-        _startColorVar.a = Convert.ToSingle(valueDic["startColorVarianceAlpha"]);
-        _endColor.r = Convert.ToSingle(valueDic["finishColorRed"]);
-        _endColor.g = Convert.ToSingle(valueDic["finishColorGreen"]);
-        _endColor.b = Convert.ToSingle(valueDic["finishColorBlue"]);
-        _endColor.a = Convert.ToSingle(valueDic["finishColorAlpha"]);
-        _endColorVar.r = Convert.ToSingle(valueDic["finishColorVarianceRed"]);
-        _endColorVar.g = Convert.ToSingle(valueDic["finishColorVarianceGreen"]);
-        _endColorVar.b = Convert.ToSingle(valueDic["finishColorVarianceBlue"]);
-        _endColorVar.a = Convert.ToSingle(valueDic["finishColorVarianceAlpha"]);
-        _startSize = Convert.ToSingle(valueDic["startParticleSize"]);
-        _startSizeVar = Convert.ToSingle(valueDic["startParticleSizeVariance"]);
-        _endSize = Convert.ToSingle(valueDic["finishParticleSize"]);
-        _endSizeVar = Convert.ToSingle(valueDic["finishParticleSizeVariance"]);
-        _posVar.x = Convert.ToSingle(valueDic["sourcePositionVariancex"]);
-        _posVar.y = Convert.ToSingle(valueDic["sourcePositionVariancey"]);
-        _startSpin = Convert.ToSingle(valueDic["rotationStart"]);
-        _startSpinVar = Convert.ToSingle(valueDic["rotationStartVariance"]);
-        _endSpin = Convert.ToSingle(valueDic["rotationEnd"]);
-        _endSpinVar = Convert.ToSingle(valueDic["rotationEndVariance"]);
+        _angle = Convert.ToSingle(valueDic["angle"], CultureInfo.InvariantCulture);
+        _angleVar = Convert.ToSingle(valueDic["angleVariance"], CultureInfo.InvariantCulture);
+        _duration = Convert.ToSingle(valueDic["duration"], CultureInfo.InvariantCulture);
+        _blendFuncSrc = Convert.ToInt32(valueDic["blendFuncSource"], CultureInfo.InvariantCulture);
+        _blendFuncDst = Convert.ToInt32(valueDic["blendFuncDestination"], CultureInfo.InvariantCulture);
+        _startColor.r = Convert.ToSingle(valueDic["startColorRed"], CultureInfo.InvariantCulture);
+        _startColor.g = Convert.ToSingle(valueDic["startColorGreen"], CultureInfo.InvariantCulture);
+        _startColor.b = Convert.ToSingle(valueDic["startColorBlue"], CultureInfo.InvariantCulture);
+        _startColor.a = Convert.ToSingle(valueDic["startColorAlpha"], CultureInfo.InvariantCulture);
+        _startColorVar.r = Convert.ToSingle(valueDic["startColorVarianceRed"], CultureInfo.InvariantCulture);
+        _startColorVar.g = Convert.ToSingle(valueDic["startColorVarianceGreen"], CultureInfo.InvariantCulture);
+        _startColorVar.b = Convert.ToSingle(valueDic["startColorVarianceBlue"], CultureInfo.InvariantCulture);
+        _startColorVar.a = Convert.ToSingle(valueDic["startColorVarianceAlpha"], CultureInfo.InvariantCulture);
+        _endColor.r = Convert.ToSingle(valueDic["finishColorRed"], CultureInfo.InvariantCulture);
+        _endColor.g = Convert.ToSingle(valueDic["finishColorGreen"], CultureInfo.InvariantCulture);
+        _endColor.b = Convert.ToSingle(valueDic["finishColorBlue"], CultureInfo.InvariantCulture);
+        _endColor.a = Convert.ToSingle(valueDic["finishColorAlpha"], CultureInfo.InvariantCulture);
+        _endColorVar.r = Convert.ToSingle(valueDic["finishColorVarianceRed"], CultureInfo.InvariantCulture);
+        _endColorVar.g = Convert.ToSingle(valueDic["finishColorVarianceGreen"], CultureInfo.InvariantCulture);
+        _endColorVar.b = Convert.ToSingle(valueDic["finishColorVarianceBlue"], CultureInfo.InvariantCulture);
+        _endColorVar.a = Convert.ToSingle(valueDic["finishColorVarianceAlpha"], CultureInfo.InvariantCulture);
+        _startSize = Convert.ToSingle(valueDic["startParticleSize"], CultureInfo.InvariantCulture);
+        _startSizeVar = Convert.ToSingle(valueDic["startParticleSizeVariance"], CultureInfo.InvariantCulture);
+        _endSize = Convert.ToSingle(valueDic["finishParticleSize"], CultureInfo.InvariantCulture);
+        _endSizeVar = Convert.ToSingle(valueDic["finishParticleSizeVariance"], CultureInfo.InvariantCulture);
+        _posVar.x = Convert.ToSingle(valueDic["sourcePositionVariancex"], CultureInfo.InvariantCulture);
+        _posVar.y = Convert.ToSingle(valueDic["sourcePositionVariancey"], CultureInfo.InvariantCulture);
+        _startSpin = Convert.ToSingle(valueDic["rotationStart"], CultureInfo.InvariantCulture);
+        _startSpinVar = Convert.ToSingle(valueDic["rotationStartVariance"], CultureInfo.InvariantCulture);
+        _endSpin = Convert.ToSingle(valueDic["rotationEnd"], CultureInfo.InvariantCulture);
+        _endSpinVar = Convert.ToSingle(valueDic["rotationEndVariance"], CultureInfo.InvariantCulture);
         // emitterType is parsed as a float and truncated. A value that truncates to 0 selects mode
         // A (gravity, speed, accelerations); anything else selects mode B (radius, rotation).
-        _emitterMode = (int)Convert.ToSingle(valueDic["emitterType"]);
+        _emitterMode = (int)Convert.ToSingle(valueDic["emitterType"], CultureInfo.InvariantCulture);
 
         if (_emitterMode == 0)
         {
             modeA = new ModeA();
-            modeA.gravityx = Convert.ToSingle(valueDic["gravityx"]);
-            modeA.gravityy = Convert.ToSingle(valueDic["gravityy"]);
-            modeA.speed = Convert.ToSingle(valueDic["speed"]);
-            modeA.speedVar = Convert.ToSingle(valueDic["speedVariance"]);
-            modeA.radialAccel = Convert.ToSingle(valueDic["radialAcceleration"]);
-            modeA.radialAccelVar = Convert.ToSingle(valueDic["radialAccelVariance"]);
-            modeA.tangentialAccel = Convert.ToSingle(valueDic["tangentialAcceleration"]);
-            modeA.tangentialAccelVar = Convert.ToSingle(valueDic["tangentialAccelVariance"]);
+            modeA.gravityx = Convert.ToSingle(valueDic["gravityx"], CultureInfo.InvariantCulture);
+            modeA.gravityy = Convert.ToSingle(valueDic["gravityy"], CultureInfo.InvariantCulture);
+            modeA.speed = Convert.ToSingle(valueDic["speed"], CultureInfo.InvariantCulture);
+            modeA.speedVar = Convert.ToSingle(valueDic["speedVariance"], CultureInfo.InvariantCulture);
+            modeA.radialAccel = Convert.ToSingle(valueDic["radialAcceleration"], CultureInfo.InvariantCulture);
+            modeA.radialAccelVar = Convert.ToSingle(valueDic["radialAccelVariance"], CultureInfo.InvariantCulture);
+            modeA.tangentialAccel = Convert.ToSingle(valueDic["tangentialAcceleration"], CultureInfo.InvariantCulture);
+            modeA.tangentialAccelVar = Convert.ToSingle(valueDic["tangentialAccelVariance"], CultureInfo.InvariantCulture);
             //工作判定
             modeA.rotationIsDir = false;
             // Only the key's presence matters; its value is not read.
@@ -217,23 +219,23 @@ public class Particle2D : MonoBehaviour {
             modeB = new ModeB();
             // maxRadius becomes the start radius and minRadius the end radius. End variance stays
             // 0 when minRadiusVariance is absent.
-            modeB.startRadiusVar = Convert.ToSingle(valueDic["maxRadiusVariance"]);
-            modeB.startRadius = Convert.ToSingle(valueDic["maxRadius"]);
-            modeB.endRadius = Convert.ToSingle(valueDic["minRadius"]);
+            modeB.startRadiusVar = Convert.ToSingle(valueDic["maxRadiusVariance"], CultureInfo.InvariantCulture);
+            modeB.startRadius = Convert.ToSingle(valueDic["maxRadius"], CultureInfo.InvariantCulture);
+            modeB.endRadius = Convert.ToSingle(valueDic["minRadius"], CultureInfo.InvariantCulture);
             modeB.endRadiusVar = 0.0f;
-            modeB.rotatePerSecond = Convert.ToSingle(valueDic["rotatePerSecond"]);
-            modeB.rotatePerSecondVar = Convert.ToSingle(valueDic["rotatePerSecondVariance"]);
+            modeB.rotatePerSecond = Convert.ToSingle(valueDic["rotatePerSecond"], CultureInfo.InvariantCulture);
+            modeB.rotatePerSecondVar = Convert.ToSingle(valueDic["rotatePerSecondVariance"], CultureInfo.InvariantCulture);
             //判定是否有endradiusvar字段
             if (valueDic.ContainsKey("minRadiusVariance"))
             {
-                modeB.endRadiusVar = Convert.ToSingle(valueDic["minRadiusVariance"]); ;
+                modeB.endRadiusVar = Convert.ToSingle(valueDic["minRadiusVariance"], CultureInfo.InvariantCulture); ;
             }
 
         }
-        _life = Convert.ToSingle(valueDic["particleLifespan"]);
+        _life = Convert.ToSingle(valueDic["particleLifespan"], CultureInfo.InvariantCulture);
         // A zero lifespan becomes 0.1 s so the rate below is not a division by zero.
         if (_life == 0.0f) _life = 0.1f;
-        _lifeVar = Convert.ToSingle(valueDic["particleLifespanVariance"]);
+        _lifeVar = Convert.ToSingle(valueDic["particleLifespanVariance"], CultureInfo.InvariantCulture);
         // The rate refills the whole pool once per lifespan. For example, 50 particles with a life
         // of 2 s gives 25 per second, one every 0.04 s.
         _emissionRate = _totalParticles / _life;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GooglePlayGames;
@@ -64,7 +65,11 @@ public class SceneAnimTests
             ["maxParticles"] = "40", ["particleLifespan"] = "2", ["duration"] = "-1", ["emitterType"] = "1",
             ["maxRadius"] = "50", ["minRadius"] = "50", ["rotatePerSecond"] = "90"
         }));
+        // Played under a culture with a comma before decimals: the plists' dots still read as decimals.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         EngineHost.Frames(13, 0.02f);
+        CultureInfo.CurrentCulture = culture;
         Transform[] live = Live(gravity);
         Assert.InRange(live.Length, 9, 11);
         Assert.All(live, t => Assert.NotNull(t.GetComponent<Image>()));
