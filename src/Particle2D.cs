@@ -111,6 +111,10 @@ public class Particle2D : MonoBehaviour {
         {
             GameObject.DestroyImmediate(pranode);
         }
+        if(_mt)
+        {
+            Destroy(_mt);
+        }
         pranode = null;
         _particleCount = 0;
         _emitCounter = 0.0f;
@@ -542,6 +546,17 @@ public class Particle2D : MonoBehaviour {
     {
         float _dt = Time.fixedDeltaTime;
         action(_dt);
+    }
+
+    /// <summary>
+    /// The material made in Play is not destroyed with the object.
+    /// </summary>
+    void OnDestroy()
+    {
+        if(_mt)
+        {
+            Destroy(_mt);
+        }
     }
 
     /// <summary>
