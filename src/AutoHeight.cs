@@ -24,9 +24,10 @@ public class AutoHeight : MonoBehaviour
 	    }
 
 	    Vector2 v2 = imageRectTrans.sizeDelta;
-	    // This truncates to whole text-heights. For example, a preferred height of 95 with a text
-	    // height of 30 gives 3, and the background grows by 60. The text height must not be 0.
-	    int a = (int) (this.text.preferredHeight / rectTale.sizeDelta.y);
+	    // This truncates to whole text-heights, at least one. For example, a preferred height of 95
+	    // with a text height of 30 gives 3, and the background grows by 60; 28 gives 1 and leaves it.
+	    // The text height must not be 0.
+	    int a = Mathf.Max(1, (int) (this.text.preferredHeight / rectTale.sizeDelta.y));
 	    v2.y += rectTale.sizeDelta.y * (a-1);
         imageRectTrans.sizeDelta = v2;
     }

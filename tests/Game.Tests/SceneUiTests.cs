@@ -65,17 +65,24 @@ public class SceneUiTests
     public void AutoHeightGrowsTheBackgroundByWholeTextHeights()
     {
         TestHost.Fresh();
-        GameObject bg = new GameObject("bg");
-        bg.AddComponent<Image>().rectTransform.sizeDelta = new Vector2(200, 40);
-        Text text = new GameObject("txt").AddComponent<Text>();
-        text.transform.SetParent(bg.transform, false);
-        text.rectTransform.sizeDelta = new Vector2(100, 30);
-        text.fontSize = 28;
-        text.text = "one\ntwo\nthree";
-        bg.AddComponent<AutoHeight>().text = text;
+        Func<string, RectTransform> background = lines =>
+        {
+            GameObject bg = new GameObject("bg");
+            bg.AddComponent<Image>().rectTransform.sizeDelta = new Vector2(200, 40);
+            Text text = new GameObject("txt").AddComponent<Text>();
+            text.transform.SetParent(bg.transform, false);
+            text.rectTransform.sizeDelta = new Vector2(100, 30);
+            text.fontSize = 28;
+            text.text = lines;
+            bg.AddComponent<AutoHeight>().text = text;
+            return (RectTransform)bg.transform;
+        };
+        RectTransform three = background("one\ntwo\nthree"), one = background("one");
         EngineHost.Frame();
         // preferred height 3 * 28 = 84 holds 2 whole heights of 30: one more than the first.
-        Assert.Equal(70f, ((RectTransform)bg.transform).sizeDelta.y);
+        Assert.Equal(70f, three.sizeDelta.y);
+        // 28 is under one height of 30: the background keeps its size.
+        Assert.Equal(40f, one.sizeDelta.y);
     }
 
     [Fact]
