@@ -84,7 +84,6 @@ public class SysInfoDebug : MonoBehaviour
         strSysInfo += "全部未使用临时内存:" + fTotalUnusedReservedMemory.ToString("f2") + "M, ";
         strSysInfo += "FPS:"                + fps.ToString("f2")                        + ", ";
         strSysInfo += "fixed FPS:"          + fixedFps.ToString("f2");
-        strSysInfo  = string.Empty;
         GUI.Label(new Rect(5, 0, 1126f, 630f), strSysInfo);
     }
 

@@ -319,7 +319,7 @@ public class SceneUiTests
         Assert.Equal(3f, Field(on, "fTotalGphMemoSize"));
         Assert.Equal(6f, Field(on, "fTotalSysMemoSize"));
         Assert.Equal(10f, Field(on, "fMonoUsedMemo"));
-        Assert.Single(GUI.Labels);
+        Assert.Contains("FPS:10.00", Assert.Single(GUI.Labels));
         Assert.Equal(0f, Field(off, "fps"));
         Assert.Equal(0f, Field(off, "fTotalSysMemoSize"));
         Assert.Equal(0f, Field(off, "fMonoUsedMemo"));
