@@ -16,7 +16,10 @@ public class CrossAnimation: MonoBehaviour {
             myAni.CrossFadeQueued("Daiqiu90",0.5f,QueueMode.PlayNow);
         if (GUI.Button(new Rect(0, 60, 100, 30), "DuanChuan"))  
             myAni.CrossFadeQueued("IdleToChangChuan_-45", 0.5f, QueueMode.PlayNow);  
-        // Input.GetKeyDown is checked inside OnGUI, which can run several times per frame.
+        // Input.GetKeyDown holds for the whole frame while OnGUI runs once for each event, so the
+        // keys are read in the frame's repaint alone.
+        if (Event.current.type != EventType.Repaint)
+            return;
         if (Input.GetKeyDown(KeyCode.W))
             myAni.CrossFadeQueued("Pao_DaiQiu_R_JiaoBei", 0.5f, QueueMode.PlayNow);
         if (Input.GetKeyDown(KeyCode.E))

@@ -221,6 +221,15 @@ public static class GUI
     }
 }
 
+// The event that OnGUI handles: the stand-in runs one OnGUI pass a frame, the frame's repaint.
+public sealed class Event
+{
+    public static Event current { get; } = new Event();
+    public EventType type => EventType.Repaint;
+}
+
+public enum EventType { Repaint }
+
 public static class LayerMask
 {
     static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
