@@ -34,7 +34,6 @@ public class AIhelpServiceWrap
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int _CreateAIhelpService(IntPtr L)
 	{
-		int result;
 		try
 		{
 			int count = LuaDLL.lua_gettop(L);
@@ -42,24 +41,22 @@ public class AIhelpServiceWrap
 			{
 				AIhelpService obj = new AIhelpService();
 				ToLua.PushObject(L, obj);
-				result = 1;
+				return 1;
 			}
 			else
 			{
-				result = LuaDLL.luaL_throw(L, "invalid arguments to ctor method: AIhelpService.New");
+				return LuaDLL.luaL_throw(L, "invalid arguments to ctor method: AIhelpService.New");
 			}
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int Init(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 3);
@@ -67,50 +64,46 @@ public class AIhelpServiceWrap
 			string apiKey = ToLua.CheckString(L, 2);
 			string domain = ToLua.CheckString(L, 3);
 			aihelpService.Init(apiKey, domain);
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int ShowFAQs(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 1);
 			AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 			aihelpService.ShowFAQs();
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int ShowElva(IntPtr L)
 	{
-		int result;
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
-			if (num == 4)
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 4)
 			{
 				AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 				string domain = ToLua.CheckString(L, 2);
 				string appID = ToLua.CheckString(L, 3);
 				string platformID = ToLua.CheckString(L, 4);
 				aihelpService.ShowElva(domain, appID, platformID);
-				result = 0;
+				return 0;
 			}
-			else if (num == 5)
+			else if (count == 5)
 			{
 				AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 				string domain = ToLua.CheckString(L, 2);
@@ -118,37 +111,35 @@ public class AIhelpServiceWrap
 				string platformID = ToLua.CheckString(L, 4);
 				Dictionary<string, object> customMetaData = (Dictionary<string, object>)ToLua.CheckObject(L, 5, typeof(Dictionary<string, object>));
 				aihelpService.ShowElva(domain, appID, platformID, customMetaData);
-				result = 0;
+				return 0;
 			}
 			else
 			{
-				result = LuaDLL.luaL_throw(L, "invalid arguments to method: AIhelpService.ShowElva");
+				return LuaDLL.luaL_throw(L, "invalid arguments to method: AIhelpService.ShowElva");
 			}
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int ShowElvaOP(IntPtr L)
 	{
-		int result;
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
-			if (num == 4)
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 4)
 			{
 				AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 				string domain = ToLua.CheckString(L, 2);
 				string appID = ToLua.CheckString(L, 3);
 				string platformID = ToLua.CheckString(L, 4);
 				aihelpService.ShowElvaOP(domain, appID, platformID);
-				result = 0;
+				return 0;
 			}
-			else if (num == 5)
+			else if (count == 5)
 			{
 				AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 				string domain = ToLua.CheckString(L, 2);
@@ -156,9 +147,9 @@ public class AIhelpServiceWrap
 				string platformID = ToLua.CheckString(L, 4);
 				Dictionary<string, object> customMetaData = (Dictionary<string, object>)ToLua.CheckObject(L, 5, typeof(Dictionary<string, object>));
 				aihelpService.ShowElvaOP(domain, appID, platformID, customMetaData);
-				result = 0;
+				return 0;
 			}
-			else if (num == 6)
+			else if (count == 6)
 			{
 				AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 				string domain = ToLua.CheckString(L, 2);
@@ -167,157 +158,141 @@ public class AIhelpServiceWrap
 				Dictionary<string, object> customMetaData = (Dictionary<string, object>)ToLua.CheckObject(L, 5, typeof(Dictionary<string, object>));
 				int port = (int)LuaDLL.luaL_checknumber(L, 6);
 				aihelpService.ShowElvaOP(domain, appID, platformID, customMetaData, port);
-				result = 0;
+				return 0;
 			}
 			else
 			{
-				result = LuaDLL.luaL_throw(L, "invalid arguments to method: AIhelpService.ShowElvaOP");
+				return LuaDLL.luaL_throw(L, "invalid arguments to method: AIhelpService.ShowElvaOP");
 			}
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int SetName(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 2);
 			AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 			string name = ToLua.CheckString(L, 2);
 			aihelpService.SetName(name);
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int SetUserId(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 2);
 			AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 			string id = ToLua.CheckString(L, 2);
 			aihelpService.SetUserId(id);
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int SetUserName(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 2);
 			AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 			string name = ToLua.CheckString(L, 2);
 			aihelpService.SetUserName(name);
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int ShowConversation(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 2);
 			AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 			string customMetaData = ToLua.CheckString(L, 2);
 			aihelpService.ShowConversation(customMetaData);
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int SetSDKLanguage(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 2);
 			AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 			string sdkLanguageString = ToLua.CheckString(L, 2);
 			aihelpService.SetSDKLanguage(sdkLanguageString);
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int ShowURL(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 2);
 			AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 			string url = ToLua.CheckString(L, 2);
 			aihelpService.ShowURL(url);
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int ShowVIPChat(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 2);
 			AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 			string customMetaData = ToLua.CheckString(L, 2);
 			aihelpService.ShowVIPChat(customMetaData);
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int SetFcmToken(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 3);
@@ -325,126 +300,111 @@ public class AIhelpServiceWrap
 			string token = ToLua.CheckString(L, 2);
 			bool isTeam = LuaDLL.luaL_checkboolean(L, 3);
 			aihelpService.SetFcmToken(token, isTeam);
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int ShowStoreReview(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.CheckArgsCount(L, 1);
 			AIhelpService aihelpService = (AIhelpService)ToLua.CheckObject<AIhelpService>(L, 1);
 			aihelpService.ShowStoreReview();
-			result = 0;
+			return 0;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int get_app_key(IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaDLL.lua_pushstring(L, "YOUR_AIHELP_APP_KEY");
-			result = 1;
+			return 1;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int get_do_main(IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaDLL.lua_pushstring(L, "support.example");
-			result = 1;
+			return 1;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int get_appid_ios(IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaDLL.lua_pushstring(L, "YOUR_AIHELP_IOS_APP_ID");
-			result = 1;
+			return 1;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int get_appid_web(IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaDLL.lua_pushstring(L, "YOUR_AIHELP_WEB_APP_ID");
-			result = 1;
+			return 1;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int get_appid_android(IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaDLL.lua_pushstring(L, "YOUR_AIHELP_ANDROID_APP_ID");
-			result = 1;
+			return 1;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int get_Instance(IntPtr L)
 	{
-		int result;
 		try
 		{
 			ToLua.PushObject(L, AIhelpService.Instance);
-			result = 1;
+			return 1;
 		}
 		catch (Exception e)
 		{
-			result = LuaDLL.toluaL_exception(L, e);
+			return LuaDLL.toluaL_exception(L, e);
 		}
-		return result;
 	}
 }

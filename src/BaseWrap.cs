@@ -4,17 +4,9 @@ using UnityEngine;
 
 public class BaseWrap
 {
-	private static LuaCSFunction wrap;
-	private static LuaCSFunction wrap0;
-
-	public BaseWrap()
-	{
-	}
-
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
 	private static int op_Equality(IntPtr L)
 	{
-		int num;
 		try
 		{
 			ToLua.CheckArgsCount(L, 2);
@@ -22,16 +14,15 @@ public class BaseWrap
 			UnityEngine.Object second = (UnityEngine.Object)ToLua.ToObject(L, 2);
 			// Unity's overloaded == makes a destroyed object compare equal to null, so scripts see
 			// destroyed instances as missing.
-			bool flag = first == second;
-			LuaDLL.lua_pushboolean(L, flag);
-			num = 1;
+			bool equal = first == second;
+			LuaDLL.lua_pushboolean(L, equal);
+			return 1;
 		}
 		catch (Exception ex)
 		{
 			// Errors are raised as Lua errors instead of escaping into native code.
-			num = LuaDLL.toluaL_exception(L, ex);
+			return LuaDLL.toluaL_exception(L, ex);
 		}
-		return num;
 	}
 
 	public static void Register(LuaState L)

@@ -463,8 +463,8 @@ public class LuaFramework_LuaHelperWrap
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
 			// ToVector3 and ToColor read the stack slots without the Check variants used
 			// elsewhere, so no argument type check happens here beyond the count check above.
-			UnityEngine.Vector3 arg0 = (UnityEngine.Vector3)LuaInterface.ToLua.ToVector3(L, 1);
-			UnityEngine.Vector3 arg1 = (UnityEngine.Vector3)LuaInterface.ToLua.ToVector3(L, 2);
+			UnityEngine.Vector3 arg0 = LuaInterface.ToLua.ToVector3(L, 1);
+			UnityEngine.Vector3 arg1 = LuaInterface.ToLua.ToVector3(L, 2);
 			UnityEngine.Color arg2 = LuaInterface.ToLua.ToColor(L, 3);
 			LuaFramework.LuaHelper.DebugDrawLine(arg0, arg1, arg2);
 			return 0;

@@ -1,9 +1,5 @@
 public class LuaFramework_SoundManagerWrap
 {
-	public LuaFramework_SoundManagerWrap()
-	{
-	}
-
 	/// <summary>
 	/// Exposes SoundManager to Lua with Manager as its base, so members not registered here resolve
 	/// through Manager.
@@ -27,7 +23,6 @@ public class LuaFramework_SoundManagerWrap
 	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
 	private static int GotStringNotEmoji(System.IntPtr L)
 	{
-		int result;
 		try
 		{
 			// Colon calls pass the receiver first, so 2 means self plus the text. Any other count
@@ -37,21 +32,19 @@ public class LuaFramework_SoundManagerWrap
 			string str = LuaInterface.ToLua.CheckString(L, 2);
 			string o = soundManager.GotStringNotEmoji(str);
 			LuaInterface.LuaDLL.lua_pushstring(L, o);
-			result = 1;
+			return 1;
 		}
 		catch (System.Exception ex)
 		{
 			// Turns the managed exception into a Lua error so it never crosses the native
 			// boundary.
-			result = LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
 		}
-		return result;
 	}
 
 	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
 	private static int PlaySound(System.IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 6);
@@ -59,42 +52,38 @@ public class LuaFramework_SoundManagerWrap
 			string id = LuaInterface.ToLua.CheckString(L, 2);
 			UnityEngine.AudioClip ac = (UnityEngine.AudioClip)LuaInterface.ToLua.CheckObject(L, 3, typeof(UnityEngine.AudioClip));
 			// Lua numbers arrive as doubles, and the cast truncates toward zero, so 2.9 becomes 2.
-			int num = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
-			float volume = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 5);
-			float fadeInSeconds = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 6);
-			soundManager.PlaySound(id, ac, num, volume, fadeInSeconds);
-			result = 0;
+			int playType = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 4);
+			float duration = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 5);
+			float interval = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 6);
+			soundManager.PlaySound(id, ac, playType, duration, interval);
+			return 0;
 		}
 		catch (System.Exception ex)
 		{
-			result = LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
 		}
-		return result;
 	}
 
 	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
 	private static int StopSound(System.IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
 			LuaFramework.SoundManager soundManager = (LuaFramework.SoundManager)LuaInterface.ToLua.CheckObject<LuaFramework.SoundManager>(L, 1);
 			string id = LuaInterface.ToLua.CheckString(L, 2);
 			soundManager.StopSound(id);
-			result = 0;
+			return 0;
 		}
 		catch (System.Exception ex)
 		{
-			result = LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
 		}
-		return result;
 	}
 
 	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
 	private static int SetVolume(System.IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
@@ -102,34 +91,31 @@ public class LuaFramework_SoundManagerWrap
 			string id = LuaInterface.ToLua.CheckString(L, 2);
 			float volume = (float)LuaInterface.LuaDLL.luaL_checknumber(L, 3);
 			soundManager.SetVolume(id, volume);
-			result = 0;
+			return 0;
 		}
 		catch (System.Exception ex)
 		{
-			result = LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
 		}
-		return result;
 	}
 
 	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
 	private static int op_Equality(System.IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
-			UnityEngine.Object obj = (UnityEngine.Object)LuaInterface.ToLua.ToObject(L, 1);
-			UnityEngine.Object obj2 = (UnityEngine.Object)LuaInterface.ToLua.ToObject(L, 2);
+			UnityEngine.Object first = (UnityEngine.Object)LuaInterface.ToLua.ToObject(L, 1);
+			UnityEngine.Object second = (UnityEngine.Object)LuaInterface.ToLua.ToObject(L, 2);
 			// Unity's == treats a destroyed object as null, so a destroyed manager equals nil. A
 			// non-Unity value fails the cast and becomes a Lua error.
-			bool b = obj == obj2;
-			LuaInterface.LuaDLL.lua_pushboolean(L, b);
-			result = 1;
+			bool equal = first == second;
+			LuaInterface.LuaDLL.lua_pushboolean(L, equal);
+			return 1;
 		}
 		catch (System.Exception ex)
 		{
-			result = LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
 		}
-		return result;
 	}
 }

@@ -1,9 +1,5 @@
 public class LuaFramework_ThreadManagerWrap
 {
-	public LuaFramework_ThreadManagerWrap()
-	{
-	}
-
 	public static void Register(LuaInterface.LuaState L)
 	{
 		// ThreadManager inherits Manager's Lua members, and __tostring uses tolua's shared
@@ -18,44 +14,40 @@ public class LuaFramework_ThreadManagerWrap
 	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
 	private static int AddEvent(System.IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 3);
 			LuaFramework.ThreadManager threadManager = (LuaFramework.ThreadManager)LuaInterface.ToLua.CheckObject<LuaFramework.ThreadManager>(L, 1);
 			// Argument 1 is the receiver, so the event is argument 2 and the callback is argument
 			// 3.
-			ThreadEvent evname = (ThreadEvent)LuaInterface.ToLua.CheckObject<ThreadEvent>(L, 2);
+			ThreadEvent threadEvent = (ThreadEvent)LuaInterface.ToLua.CheckObject<ThreadEvent>(L, 2);
 			// Converts a Lua function argument into an Action<NotiData>.
 			System.Action<NotiData> action = (System.Action<NotiData>)LuaInterface.ToLua.CheckDelegate<System.Action<NotiData>>(L, 3);
-			threadManager.AddEvent(evname, action);
-			result = 0;
+			threadManager.AddEvent(threadEvent, action);
+			return 0;
 		}
 		catch (System.Exception ex)
 		{
-			result = LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
 		}
-		return result;
 	}
 
 	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
 	private static int op_Equality(System.IntPtr L)
 	{
-		int result;
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
-			UnityEngine.Object obj = (UnityEngine.Object)LuaInterface.ToLua.ToObject(L, 1);
-			UnityEngine.Object obj2 = (UnityEngine.Object)LuaInterface.ToLua.ToObject(L, 2);
+			UnityEngine.Object first = (UnityEngine.Object)LuaInterface.ToLua.ToObject(L, 1);
+			UnityEngine.Object second = (UnityEngine.Object)LuaInterface.ToLua.ToObject(L, 2);
 			// Unity's == makes a destroyed manager compare equal to nil.
-			bool b = obj == obj2;
-			LuaInterface.LuaDLL.lua_pushboolean(L, b);
-			result = 1;
+			bool equal = first == second;
+			LuaInterface.LuaDLL.lua_pushboolean(L, equal);
+			return 1;
 		}
 		catch (System.Exception ex)
 		{
-			result = LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex, null);
 		}
-		return result;
 	}
 }
