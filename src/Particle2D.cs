@@ -83,7 +83,7 @@ public class Particle2D : MonoBehaviour {
     //plist解析
     private System.Xml.XmlDocument plistdata = new System.Xml.XmlDocument();
     private bool _isready = false;
-    private GameObject pranode;
+    private GameObject particleNode;
 
 
     /// <summary>
@@ -107,15 +107,15 @@ public class Particle2D : MonoBehaviour {
     public void clean()
     {
         // Clearing _isready makes action ignore every tick until Play runs again.
-        if(pranode)
+        if(particleNode)
         {
-            GameObject.DestroyImmediate(pranode);
+            GameObject.DestroyImmediate(particleNode);
         }
         if(_mt)
         {
             Destroy(_mt);
         }
-        pranode = null;
+        particleNode = null;
         _particleCount = 0;
         _emitCounter = 0.0f;
         _elapsed = 0.0f;
@@ -129,10 +129,10 @@ public class Particle2D : MonoBehaviour {
     /// </summary>
     public void Play()
     {
-        pranode = new GameObject();
-        pranode.name = "ParticleNode";
-        pranode.layer = LayerMask.NameToLayer("UI");
-        pranode.transform.SetParent(this.gameObject.transform, false);
+        particleNode = new GameObject();
+        particleNode.name = "ParticleNode";
+        particleNode.layer = LayerMask.NameToLayer("UI");
+        particleNode.transform.SetParent(this.gameObject.transform, false);
        
         if (useShader == null)
         {
@@ -232,7 +232,7 @@ public class Particle2D : MonoBehaviour {
             //判定是否有endradiusvar字段
             if (valueDic.ContainsKey("minRadiusVariance"))
             {
-                modeB.endRadiusVar = Convert.ToSingle(valueDic["minRadiusVariance"], CultureInfo.InvariantCulture); ;
+                modeB.endRadiusVar = Convert.ToSingle(valueDic["minRadiusVariance"], CultureInfo.InvariantCulture);
             }
 
         }
@@ -352,7 +352,7 @@ public class Particle2D : MonoBehaviour {
         // Mode A starts with a velocity built from the angle and the speed. For example, 90
         // degrees at speed 100 gives (0, 100).
         if (_emitterMode == 0) {
-            particle.modeA = new pmta();
+            particle.modeA = new ParticleModeA();
             float cosa = Mathf.Cos(angle);
             float sina = Mathf.Sin(angle);
             float speed = modeA.speed + modeA.speedVar * CCRANDOM_MINUS1_1();
@@ -362,7 +362,7 @@ public class Particle2D : MonoBehaviour {
             particle.modeA.radialAccel = modeA.radialAccel + modeA.radialAccelVar * CCRANDOM_MINUS1_1();
             particle.modeA.tangentialAccel = modeA.tangentialAccel + modeA.tangentialAccelVar * CCRANDOM_MINUS1_1();
         } else {
-            particle.modeB = new pmtb();
+            particle.modeB = new ParticleModeB();
             float startRadius = modeB.startRadius + modeB.startRadiusVar * CCRANDOM_MINUS1_1();
             float endRadius = modeB.endRadius + modeB.endRadiusVar * CCRANDOM_MINUS1_1();
             particle.modeB.radius = startRadius;
@@ -436,78 +436,78 @@ public class Particle2D : MonoBehaviour {
         for (int i = 0; i < _particleCount; ) {
             // i advances only past live particles, so a particle moved into a dead slot is updated
             // in the same pass.
-            tParticle currentPratical = _particles[i];
-            currentPratical._timeToLive -= dt;
-            if (currentPratical._timeToLive > 0.0f) {
+            tParticle currentParticle = _particles[i];
+            currentParticle._timeToLive -= dt;
+            if (currentParticle._timeToLive > 0.0f) {
                 if (_emitterMode == 0) {
                     Vector2 tmp = new Vector2(0.0f, 0.0f);
                     Vector2 radial = new Vector2(0.0f, 0.0f);
                     Vector2 tangential = new Vector2(0.0f, 0.0f);
                     // Radial is the unit vector from the origin. At the origin it stays zero, so
                     // no radial or tangential push applies there.
-                    if (currentPratical._pos.x != 0.0f || currentPratical._pos.y != 0.0f) {
-                        radial = this.normalize(currentPratical._pos.x, currentPratical._pos.y);
+                    if (currentParticle._pos.x != 0.0f || currentParticle._pos.y != 0.0f) {
+                        radial = this.normalize(currentParticle._pos.x, currentParticle._pos.y);
                     }
                     tangential.x = radial.x;
                     tangential.y = radial.y;
-                    radial.x *= currentPratical.modeA.radialAccel;
-                    radial.y *= currentPratical.modeA.radialAccel;
+                    radial.x *= currentParticle.modeA.radialAccel;
+                    radial.y *= currentParticle.modeA.radialAccel;
                     // Rotating (x, y) by 90 degrees to (-y, x) turns the radial direction into the
                     // tangential one.
                     float newy = tangential.x;
                     tangential.x = -tangential.y;
                     tangential.y = newy;
-                    tangential.x *= currentPratical.modeA.tangentialAccel;
-                    tangential.y *= currentPratical.modeA.tangentialAccel;
+                    tangential.x *= currentParticle.modeA.tangentialAccel;
+                    tangential.y *= currentParticle.modeA.tangentialAccel;
                     tmp.x = radial.x + tangential.x + modeA.gravityx;
                     tmp.y = radial.y + tangential.y + modeA.gravityy;
                     // Acceleration changes the velocity first, then the new velocity moves the
                     // position.
                     tmp.x *= dt;
                     tmp.y *= dt;
-                    currentPratical.modeA.dirx += tmp.x;
-                    currentPratical.modeA.diry += tmp.y;
-                    tmp.x = currentPratical.modeA.dirx * dt;
-                    tmp.y = currentPratical.modeA.diry * dt;
-                    currentPratical._pos.x = currentPratical._pos.x + tmp.x;
-                    currentPratical._pos.y = currentPratical._pos.y + tmp.y;
+                    currentParticle.modeA.dirx += tmp.x;
+                    currentParticle.modeA.diry += tmp.y;
+                    tmp.x = currentParticle.modeA.dirx * dt;
+                    tmp.y = currentParticle.modeA.diry * dt;
+                    currentParticle._pos.x = currentParticle._pos.x + tmp.x;
+                    currentParticle._pos.y = currentParticle._pos.y + tmp.y;
                 } else {
-                    currentPratical.modeB.angle += currentPratical.modeB.degreesPerSecond * dt;
-                    currentPratical.modeB.radius += currentPratical.modeB.deltaRadius * dt;
+                    currentParticle.modeB.angle += currentParticle.modeB.degreesPerSecond * dt;
+                    currentParticle.modeB.radius += currentParticle.modeB.deltaRadius * dt;
                     // The particle sits on a circle around the origin. The negated cos and sin
                     // place it on the side opposite the angle.
-                    currentPratical._pos.x = -Mathf.Cos(currentPratical.modeB.angle) * currentPratical.modeB.radius;
-                    currentPratical._pos.y = -Mathf.Sin(currentPratical.modeB.angle) * currentPratical.modeB.radius;
+                    currentParticle._pos.x = -Mathf.Cos(currentParticle.modeB.angle) * currentParticle.modeB.radius;
+                    currentParticle._pos.y = -Mathf.Sin(currentParticle.modeB.angle) * currentParticle.modeB.radius;
                 }
-                currentPratical._color.r += currentPratical._deltaColor.r * dt;
-                currentPratical._color.g += currentPratical._deltaColor.g * dt;
-                currentPratical._color.b += currentPratical._deltaColor.b * dt;
-                currentPratical._color.a += currentPratical._deltaColor.a * dt;
-                currentPratical._size += currentPratical._deltaSize * dt;
+                currentParticle._color.r += currentParticle._deltaColor.r * dt;
+                currentParticle._color.g += currentParticle._deltaColor.g * dt;
+                currentParticle._color.b += currentParticle._deltaColor.b * dt;
+                currentParticle._color.a += currentParticle._deltaColor.a * dt;
+                currentParticle._size += currentParticle._deltaSize * dt;
                 // The size step can overshoot past zero, so it is clamped.
-                currentPratical._size = Mathf.Max(0, currentPratical._size);
-                currentPratical._rotation += currentPratical._deltaRotation * dt;
+                currentParticle._size = Mathf.Max(0, currentParticle._size);
+                currentParticle._rotation += currentParticle._deltaRotation * dt;
                 // Sprites belong to pool slots and are created on a slot's first live update, then
                 // reused for every later particle in that slot.
-                if(currentPratical._sprite==null)
+                if(currentParticle._sprite==null)
                 {
-                    currentPratical._sprite = new GameObject();
-                    currentPratical._sprite.layer = LayerMask.NameToLayer("UI");
-                    currentPratical._img=currentPratical._sprite.AddComponent<Image>();
-                    currentPratical._sprite.transform.SetParent(pranode.transform);
-                    currentPratical._sprite.transform.localScale = Vector3.one;
-                    currentPratical._recttramform = currentPratical._sprite.GetComponent<RectTransform>();
-                    currentPratical._img.material = _mt;
+                    currentParticle._sprite = new GameObject();
+                    currentParticle._sprite.layer = LayerMask.NameToLayer("UI");
+                    currentParticle._img=currentParticle._sprite.AddComponent<Image>();
+                    currentParticle._sprite.transform.SetParent(particleNode.transform);
+                    currentParticle._sprite.transform.localScale = Vector3.one;
+                    currentParticle._rectTransform = currentParticle._sprite.GetComponent<RectTransform>();
+                    currentParticle._img.material = _mt;
                     // Particles do not receive raycasts, so they never block UI input beneath
                     // them.
-                    currentPratical._img.raycastTarget = false;
+                    currentParticle._img.raycastTarget = false;
 
                 }
-                currentPratical._sprite.transform.localPosition = new Vector3(currentPratical._pos.x, currentPratical._pos.y, 0.0f);
-                currentPratical._recttramform.sizeDelta = new Vector2(currentPratical._size, currentPratical._size);
-                currentPratical._sprite.transform.localRotation = Quaternion.Euler(0, 0, currentPratical._rotation);
-                currentPratical._img.color = new Color(currentPratical._color.r, currentPratical._color.g, currentPratical._color.b, currentPratical._color.a);
-                currentPratical._sprite.SetActive(true);
+                currentParticle._sprite.transform.localPosition = new Vector3(currentParticle._pos.x, currentParticle._pos.y, 0.0f);
+                currentParticle._rectTransform.sizeDelta = new Vector2(currentParticle._size, currentParticle._size);
+                currentParticle._sprite.transform.localRotation = Quaternion.Euler(0, 0, currentParticle._rotation);
+                currentParticle._img.color = new Color(currentParticle._color.r, currentParticle._color.g, currentParticle._color.b, currentParticle._color.a);
+                currentParticle._sprite.SetActive(true);
                 i++;
             } else {
                 //未存活的颗粒，是否选择替代（由于粒子池是从index顺序消化空间的，所以需要排序未活亡的颗粒丢到最后，避免浪费空间）
@@ -544,12 +544,11 @@ public class Particle2D : MonoBehaviour {
     /// </summary>
     void FixedUpdate()
     {
-        float _dt = Time.fixedDeltaTime;
-        action(_dt);
+        action(Time.fixedDeltaTime);
     }
 
     /// <summary>
-    /// The material made in Play is not destroyed with the object.
+    /// Destroys the material made in Play, which is not destroyed with the object.
     /// </summary>
     void OnDestroy()
     {
@@ -562,7 +561,7 @@ public class Particle2D : MonoBehaviour {
     /// <summary>
     /// Mode A state: velocity and the radial and tangential accelerations.
     /// </summary>
-    private class pmta {
+    private class ParticleModeA {
         public float dirx = 0.0f;
         public float diry = 0.0f;
         public float radialAccel = 0.0f;
@@ -572,7 +571,7 @@ public class Particle2D : MonoBehaviour {
     /// <summary>
     /// Mode B state: angle and angular speed in radians, plus the radius and its change per second.
     /// </summary>
-    private class pmtb {
+    private class ParticleModeB {
         public float angle = 0.0f;
         public float degreesPerSecond = 0.0f;
         public float radius = 0.0f;
@@ -591,11 +590,11 @@ public class Particle2D : MonoBehaviour {
         public float _rotation = 0.0f;
         public float _deltaRotation = 0.0f;
         public float _timeToLive = 0.0f;
-        public pmta modeA;
-        public pmtb modeB;
+        public ParticleModeA modeA;
+        public ParticleModeB modeB;
         public GameObject _sprite;
         public Image _img;
-        public RectTransform _recttramform;
+        public RectTransform _rectTransform;
 
         /// <summary>
         /// Copies simulation state only; the sprite, image and rect transform stay with this slot.
