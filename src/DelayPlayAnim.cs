@@ -5,11 +5,6 @@ public class DelayPlayAnim : MonoBehaviour {
 	public float fDelaySecond;
 	public List<Animator> listAnimator;
 	
-	public DelayPlayAnim()
-		: base()
-	{
-	}
-
 	// Use this for initialization
 	void Awake () {
 		foreach(Animator anim in this.listAnimator)

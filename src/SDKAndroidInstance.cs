@@ -2,7 +2,6 @@ using UnityEngine;
 
 public class SDKAndroidInstance:CCCallJavaInstance<SDKAndroidInstance>
 {
-   public SDKAndroidInstance() : base() {}
    protected override void init()
    {
        // Unity's Android player class; its static currentActivity field holds the running
