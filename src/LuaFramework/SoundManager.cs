@@ -17,7 +17,6 @@ namespace LuaFramework {
         public float fEndTime;
         public float fIntervalTimeStamp;
         public float fInterval;
-        public AudioInfo() { }
     }
 
     public class SoundManager : Manager {
@@ -96,8 +95,7 @@ namespace LuaFramework {
         /// </summary>
         public string GotStringNotEmoji(string sendstr)
         {
-            string strResult = System.Text.RegularExpressions.Regex.Replace(sendstr, @"\p{Cs}", string.Empty);
-            return strResult;
+            return System.Text.RegularExpressions.Regex.Replace(sendstr, @"\p{Cs}", string.Empty);
         }
 
         /// <summary>
