@@ -53,19 +53,19 @@ namespace LuaFramework
             entryBeginDrag.eventID              = EventTriggerType.BeginDrag;
             // Each drag phase is passed on to the ScrollRect, so normal scrolling still happens.
             // Snapping is added on end.
-            entryBeginDrag.callback.AddListener((data) => { OnBeginDrag((BaseEventData)data); });
+            entryBeginDrag.callback.AddListener((data) => { OnBeginDrag(data); });
             trigger.triggers.Add(entryBeginDrag);
 
             //拖动过程
             EventTrigger.Entry entryDrag        = new EventTrigger.Entry();
             entryDrag.eventID                   = EventTriggerType.Drag;
-            entryDrag.callback.AddListener((data) => { OnDrag((BaseEventData)data); });
+            entryDrag.callback.AddListener((data) => { OnDrag(data); });
             trigger.triggers.Add(entryDrag);
 
             //拖动结束
             EventTrigger.Entry entryEndDrag     = new EventTrigger.Entry();
             entryEndDrag.eventID                = EventTriggerType.EndDrag;
-            entryEndDrag.callback.AddListener((data) => { OnEndDrag((BaseEventData)data); });
+            entryEndDrag.callback.AddListener((data) => { OnEndDrag(data); });
             trigger.triggers.Add(entryEndDrag);
 
         }

@@ -482,7 +482,6 @@ namespace LuaFramework
             //file.txt check update
             Debug.Log("----check update");
             string url = AppConst.WebUrl + m_strRemoteVer;
-            string message = string.Empty;
             string listUrl = url + "/files.txt";
             Debug.Log("dataPath :" + dataPath);
             Debug.Log("LoadUpdate---->>>" + listUrl);
@@ -571,7 +570,7 @@ namespace LuaFramework
 
             RewriteFilesTxt(LocalMd5);
 
-            StartCoroutine(StratDownLoadData());
+            StartCoroutine(StartDownLoadData());
 
             yield return new WaitForEndOfFrame();
         }
@@ -583,7 +582,7 @@ namespace LuaFramework
             facade.SendMessageCommand("UpdateMessage", message);
         }
 
-        IEnumerator StratDownLoadData()
+        IEnumerator StartDownLoadData()
         {
             LuaHelper.AF_TrackEvent("af_step_06", "af_step_06");
 
