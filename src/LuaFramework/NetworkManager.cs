@@ -219,11 +219,11 @@ namespace LuaFramework {
             if (luaMgr == null) luaMgr = AppFacade.Instance.GetManager<LuaManager>("LuaManager");
             if (string.IsNullOrEmpty(getData.error)) { 
                 UTF8Encoding utf8 = new UTF8Encoding(false);
-                Byte[] gzipCode = utf8.GetBytes(getData.text);
+                Byte[] textBytes = utf8.GetBytes(getData.text);
 
                // The response text is passed through a UTF-8 encoding without a byte-order mark
                // before it goes to Lua.
-               luaMgr.CallFunction("eventfromCS3", eventStrSuc, utf8.GetString(gzipCode));
+               luaMgr.CallFunction("eventfromCS3", eventStrSuc, utf8.GetString(textBytes));
             } else {
 
                 luaMgr.CallFunction("eventfromCS3", eventStrError,  getData.error);

@@ -182,10 +182,9 @@ namespace LuaFramework {
             // Searches Canvas first, then CanvasTop, and destroys only the first match. Destroy
             // takes effect at the end of the frame, so a Find in the same frame still sees the
             // panel.
-            string strName              = name;
-            var panel                   = Parent.Find(strName);
+            var panel                   = Parent.Find(name);
             if (panel == null)
-                panel                   = Parent_Top.Find(strName);
+                panel                   = Parent_Top.Find(name);
             if (panel == null)
                 return;
 
@@ -254,12 +253,12 @@ namespace LuaFramework {
             public string assetName;
             public LuaInterface.LuaFunction fun;
             public string objname;
-            public PanelSSL(string a, string b, LuaInterface.LuaFunction f, string o)
+            public PanelSSL(string abName, string assetName, LuaInterface.LuaFunction fun, string objname)
             {
-                abName = a;
-                assetName = b;
-                fun = f;
-                objname = o;
+                this.abName = abName;
+                this.assetName = assetName;
+                this.fun = fun;
+                this.objname = objname;
             }
         };
     }

@@ -208,19 +208,19 @@ namespace LuaFramework
 
             // The number of active nodes in the first group is taken as the chapter count; with 5
             // chapters, next from 5 wraps to 1 and previous from 1 wraps to 5.
-            int iMaxCountor = 0;
+            int iMaxCount = 0;
             int iPosCount1 = this.arrRtGroup[0].childCount;
             for (int iPos = 0; iPos < iPosCount1; iPos++)
             {
                 if (this.arrRtGroup[0].GetChild(iPos).gameObject.activeSelf)
-                    ++iMaxCountor;
+                    ++iMaxCount;
             }
 
             int iChapterId = bNext ? this.iCurChapterId + 1 : this.iCurChapterId - 1;
-            if (iChapterId > iMaxCountor)
+            if (iChapterId > iMaxCount)
                 iChapterId = 1;
             else if (iChapterId < 1)
-                iChapterId = iMaxCountor;
+                iChapterId = iMaxCount;
             Transform trMiddleGroup = this.GetMiddleGroup();
             Transform trCurPt = trMiddleGroup.Find(iChapterId.ToString());
             this.iCurChapterId = iChapterId;
@@ -300,12 +300,12 @@ namespace LuaFramework
         /// </summary>
         private void ActiveEarth(int iIdx)
         {
-            for (int iTePos = 0; iTePos < this.trEarth.childCount; iTePos++)
+            for (int iPos = 0; iPos < this.trEarth.childCount; iPos++)
             {
-                if (iTePos == iIdx)
-                    this.trEarth.GetChild(iTePos).gameObject.SetActive(true);
+                if (iPos == iIdx)
+                    this.trEarth.GetChild(iPos).gameObject.SetActive(true);
                 else
-                    this.trEarth.GetChild(iTePos).gameObject.SetActive(false);
+                    this.trEarth.GetChild(iPos).gameObject.SetActive(false);
             }
         }
 
