@@ -4,14 +4,14 @@ using AIHelp;
 // The game's customer-support service: forwards Lua's calls to the AIHelp SDK.
 public class AIhelpService
 {
-    public const string AppIdAndroid = "YOUR_AIHELP_ANDROID_APP_ID";
-    public const string AppIdWeb = "YOUR_AIHELP_WEB_APP_ID";
+    public const string appid_android = "YOUR_AIHELP_ANDROID_APP_ID";
+    public const string appid_web = "YOUR_AIHELP_WEB_APP_ID";
 
     public static AIhelpService Instance { get; } = new AIhelpService();
 
     public void Init(string apiKey, string domain)
     {
-        AIHelpSupport.Init(apiKey, domain, AppIdAndroid);
+        AIHelpSupport.Init(apiKey, domain, appid_android);
     }
 
     public void ShowFAQs()
@@ -62,7 +62,7 @@ public class AIhelpService
 
     public void ShowVIPChat(string customMetaData)
     {
-        AIHelpSupport.ShowVIPChat(AppIdWeb, customMetaData);
+        AIHelpSupport.ShowVIPChat(appid_web, customMetaData);
     }
 
     public void SetFcmToken(string token, bool isTeam)

@@ -371,7 +371,7 @@ public class AIhelpServiceWrap
 	{
 		try
 		{
-			LuaDLL.lua_pushstring(L, "YOUR_AIHELP_WEB_APP_ID");
+			LuaDLL.lua_pushstring(L, AIhelpService.appid_web);
 			return 1;
 		}
 		catch (Exception e)
@@ -385,7 +385,7 @@ public class AIhelpServiceWrap
 	{
 		try
 		{
-			LuaDLL.lua_pushstring(L, "YOUR_AIHELP_ANDROID_APP_ID");
+			LuaDLL.lua_pushstring(L, AIhelpService.appid_android);
 			return 1;
 		}
 		catch (Exception e)
