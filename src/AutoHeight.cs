@@ -16,7 +16,7 @@ public class AutoHeight : MonoBehaviour
 	    {
 	        return;
 	    }
-	    RectTransform rectTale = text.gameObject.GetComponent<RectTransform>();
+	    RectTransform textRectTrans = text.gameObject.GetComponent<RectTransform>();
 	    imageRectTrans = this.GetComponent<RectTransform>();
 	    if (null == text || null == imageRectTrans)
 	    {
@@ -27,8 +27,8 @@ public class AutoHeight : MonoBehaviour
 	    // This truncates to whole text-heights, at least one. For example, a preferred height of 95
 	    // with a text height of 30 gives 3, and the background grows by 60; 28 gives 1 and leaves it.
 	    // The text height must not be 0.
-	    int a = Mathf.Max(1, (int) (this.text.preferredHeight / rectTale.sizeDelta.y));
-	    v2.y += rectTale.sizeDelta.y * (a-1);
+	    int textHeights = Mathf.Max(1, (int) (this.text.preferredHeight / textRectTrans.sizeDelta.y));
+	    v2.y += textRectTrans.sizeDelta.y * (textHeights-1);
         imageRectTrans.sizeDelta = v2;
     }
 }
